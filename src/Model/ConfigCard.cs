@@ -3188,12 +3188,12 @@ namespace CCCT.Model
             return success;
         }
 
-        private void SetFrameFollowLedColor(byte color, bool value)
+        private void SetFrameFollowLedColor(byte color, bool value, int param = 4)
         {
             switch (color)
             {
                 case (0):
-                    if (color == 4)
+                    if (!value || param == 4)
                     {
                         this.IdleModeEnable = false;
                         this.IdleColourValue = 4;
@@ -3201,7 +3201,7 @@ namespace CCCT.Model
                     else
                     {
                         this.IdleModeEnable = true;
-                        this.IdleColourValue = color;
+                        this.IdleColourValue = param;
                     }
                     break;
                 case (2):
@@ -3268,8 +3268,7 @@ namespace CCCT.Model
                     case (0x68): //h
                         {
                             // on
-                            SetFrameFollowLedColor(color, true);
-                            ParseHelper.GetIntParam(buf, i, ref ParamLength);
+                            SetFrameFollowLedColor(color, true, ParseHelper.GetIntParam(buf, i, ref ParamLength));
                         }
                         break;
                     default:
@@ -3314,6 +3313,7 @@ namespace CCCT.Model
                     case (0x79): //y
                         //  Tamper out / yellow in
                         this.TamperOutYellowIn = ParseHelper.GetIntParam(buf, i, ref ParamLength);
+                        this.WiegandOptionsEnable = true;
                         break;
                     case (0x7A): //z
                         //  Wiegand 8 or 4 bit mode
@@ -3667,6 +3667,7 @@ namespace CCCT.Model
             ReadAllUID = 0,
             KeepConfiguration = 1,
             ConfigureProfiles = 2,
+            Config_CardKbd = 3,
         }
 
         public enum configCardType

@@ -26,15 +26,15 @@ namespace CCCT.Model
         {
             switch (cmdIndex)
             {
-                case (byte)ConfigCard.cardCommand.MifareUltralight: CardType = cardType.Ultralight; break;
+                case (byte)cardCommand.profileUltralight: CardType = cardType.Ultralight; break;
                 // Classic and PlusSL1 share one command byte, so CardAuthStoreIndex decides
                 // between them; -1 (no card auth key) means Classic. setFromCardBytes must set
                 // that index before calling this.
-                case (byte)ConfigCard.cardCommand.MifareClassic1K4K: if (CardAuthStoreIndex == -1) CardType = cardType.Classic; else CardType = cardType.PlusSL1; break;
-                case (byte)ConfigCard.cardCommand.VirtualCredentialApp: CardType = cardType.VCA; break;
-                case (byte)ConfigCard.cardCommand.MifarePlusSL2: CardType = cardType.PlusSL2; break;
-                case (byte)ConfigCard.cardCommand.MifarePlusSL3: CardType = cardType.PlusSL3; break;
-                case (byte)ConfigCard.cardCommand.MifareDESFire: CardType = cardType.DesFire; break;
+                case (byte)cardCommand.profileClassic: if (CardAuthStoreIndex == -1) CardType = cardType.Classic; else CardType = cardType.PlusSL1; break;
+                case (byte)cardCommand.profileVCA: CardType = cardType.VCA; break;
+                case (byte)cardCommand.profilePlusSL2: CardType = cardType.PlusSL2; break;
+                case (byte)cardCommand.profilePlusSL3: CardType = cardType.PlusSL3; break;
+                case (byte)cardCommand.profileDesFire: CardType = cardType.DesFire; break;
             }
         }
 
@@ -44,17 +44,17 @@ namespace CCCT.Model
             {
                 switch (CardType)
                 {
-                    case cardType.Ultralight: return (byte)ConfigCard.cardCommand.MifareUltralight;
-                    case cardType.Classic: return (byte)ConfigCard.cardCommand.MifareClassic1K4K;
+                    case cardType.Ultralight: return (byte)cardCommand.profileUltralight;
+                    case cardType.Classic: return (byte)cardCommand.profileClassic;
                     // PlusSL1 maps back to the Classic command byte, so the difference survives
                     // only through CardAuthStoreIndex.
-                    case cardType.PlusSL1: return (byte)ConfigCard.cardCommand.MifareClassic1K4K;
-                    case cardType.PlusSL2: return (byte)ConfigCard.cardCommand.MifarePlusSL2;
-                    case cardType.PlusSL3: return (byte)ConfigCard.cardCommand.MifarePlusSL3;
-                    case cardType.DesFire: return (byte)ConfigCard.cardCommand.MifareDESFire;
-                    case cardType.VCA:     return (byte)ConfigCard.cardCommand.VirtualCredentialApp;
+                    case cardType.PlusSL1: return (byte)cardCommand.profileClassic;
+                    case cardType.PlusSL2: return (byte)cardCommand.profilePlusSL2;
+                    case cardType.PlusSL3: return (byte)cardCommand.profilePlusSL3;
+                    case cardType.DesFire: return (byte)cardCommand.profileDesFire;
+                    case cardType.VCA:     return (byte)cardCommand.profileVCA;
                 }
-                return (byte)ConfigCard.cardCommand.MifareUltralight;
+                return (byte)cardCommand.profileUltralight;
             }
         }
 

@@ -103,6 +103,8 @@ namespace CCCT.View
                     CheckBox cb = GetCheckBox(i + 1);
                     cb.Content = filename;
                     cb.ToolTip = _recentFiles[i];
+                    // A slot hidden on an earlier visit shows again once it holds a file.
+                    cb.Visibility = Visibility.Visible;
                 }
                 for (; i < 10; ++i)
                 {
@@ -110,11 +112,8 @@ namespace CCCT.View
                     // Hidden keeps the box's space in the layout, unlike Collapsed.
                     cb.Visibility = Visibility.Hidden;
                 }
-                if (_recentFiles.Count == 0)
-                {
-                    // The header is removed only when there is no recent file at all.
-                    Recent.Visibility = Visibility.Collapsed;
-                }
+                // The header is removed only when there is no recent file at all.
+                Recent.Visibility = _recentFiles.Count == 0 ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 

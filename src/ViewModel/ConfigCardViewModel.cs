@@ -292,24 +292,24 @@ namespace CCCT.ViewModel
             SmartCard mySmartCard = new SmartCard();
             // Files 1 to 4 are written in order, each at offset 0. The first failure stops the
             // sequence, so files already written stay on the card.
-            if (!mySmartCard.Write3CTFile(Settings.Default.ReaderName, 1, 0, buffer1, ref errorString, true))
+            if (!mySmartCard.Write3CTFile(Settings.Default.ReaderName, 1, 0, buffer1, out errorString, true))
             {
                 // The generic failure text comes first and the reader's own error text follows on
                 // the next line.
                 response = string.Format("{0}\n{1}", Resources.ConfigCardViewModel_CardWriteFailed, errorString);
                 return false;
             }
-            if (!mySmartCard.Write3CTFile(Settings.Default.ReaderName, 2, 0, buffer2, ref errorString, true))
+            if (!mySmartCard.Write3CTFile(Settings.Default.ReaderName, 2, 0, buffer2, out errorString, true))
             {
                 response = string.Format("{0}\n{1}", Resources.ConfigCardViewModel_CardWriteFailed, errorString);
                 return false;
             }
-            if (!mySmartCard.Write3CTFile(Settings.Default.ReaderName, 3, 0, buffer3, ref errorString, true))
+            if (!mySmartCard.Write3CTFile(Settings.Default.ReaderName, 3, 0, buffer3, out errorString, true))
             {
                 response = string.Format("{0}\n{1}", Resources.ConfigCardViewModel_CardWriteFailed, errorString);
                 return false;
             }
-            if (!mySmartCard.Write3CTFile(Settings.Default.ReaderName, 4, 0, buffer4, ref errorString, true))
+            if (!mySmartCard.Write3CTFile(Settings.Default.ReaderName, 4, 0, buffer4, out errorString, true))
             {
                 response = string.Format("{0}\n{1}", Resources.ConfigCardViewModel_CardWriteFailed, errorString);
                 return false;

@@ -383,7 +383,7 @@ namespace CCCT.ViewModel
             if (configCardViewModel != null)
             {
                 string ErrorMessage = null;
-                bool result = configCardViewModel.Write(out ErrorMessage);
+                bool result = configCardViewModel.Write(ref ErrorMessage);
                 if (result == true)
                 {
                     CenteredMessageBox.Show(ErrorMessage, Properties.Resources.MainWindowViewModel_DisplayName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -672,7 +672,7 @@ namespace CCCT.ViewModel
                 string ErrorMessage = null;
                 if (!configCardViewModel.ExportForIntegrated(
                     dlg.FileName, 
-                    out ErrorMessage))
+                    ref ErrorMessage))
                 {
                     CenteredMessageBox.Show(ErrorMessage, Properties.Resources.MainWindowViewModel_DisplayName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
