@@ -3667,7 +3667,6 @@ namespace CCCT.Model
             ReadAllUID = 0,
             KeepConfiguration = 1,
             ConfigureProfiles = 2,
-            Config_CardKbd = 3,
         }
 
         public enum configCardType

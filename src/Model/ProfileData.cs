@@ -144,9 +144,9 @@ namespace CCCT.Model
         public dataFormat DataFormat { get; set; }
 
         /// <summary>
-        /// Emits a card type header, then action settings unless the profile is for Config_CardKbd,
-        /// and always ends with the 0x45 end marker. Block, FileID, Offset and Length must have
-        /// values when ReadMemory is used.
+        /// Emits a card type header, then action settings unless the card reads only the UID
+        /// (ReadAllUID), and always ends with the 0x45 end marker. Block, FileID, Offset and Length
+        /// must have values when ReadMemory is used.
         /// </summary>
         public byte[] getCardBytes(ConfigCard.cardProfileConfiguration cardProfileConfiguration, bool includeKeyData)
         {
@@ -161,7 +161,7 @@ namespace CCCT.Model
             bac.Add(new byte[] { 0x41, 0xFC, cmdIndex });
             bac.Add(new byte[] { 0x61, 0x00 });
 
-            if (cardProfileConfiguration != ConfigCard.cardProfileConfiguration.Config_CardKbd)
+            if (cardProfileConfiguration != ConfigCard.cardProfileConfiguration.ReadAllUID)
             {
                 bac.Add(new byte[] { 0x62, 0xFC, ActionCardCommand });
                 if (Use)

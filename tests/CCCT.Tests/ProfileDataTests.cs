@@ -95,11 +95,11 @@ namespace CCCT.Tests
         }
 
         [Fact]
-        public void ProfileForCardKeyboardIsOnlyHeaderClearAndEnd()
+        public void ProfileForReadAllUIDIsOnlyHeaderClearAndEnd()
         {
             ProfileData profile = new ProfileData { CardType = ProfileData.cardType.DesFire, Use = true, Action = ProfileData.action.ReadMemory };
 
-            byte[] bytes = profile.getCardBytes(ConfigCard.cardProfileConfiguration.Config_CardKbd, true);
+            byte[] bytes = profile.getCardBytes(ConfigCard.cardProfileConfiguration.ReadAllUID, true);
 
             Assert.Equal(new byte[] { 0x41, 0xFC, cardCommand.profileDesFire, 0x61, 0x00, 0x45, 0x00 }, bytes);
         }
