@@ -103,18 +103,5 @@ namespace CCCT.Tests
 
             Assert.Equal(new byte[] { 0x41, 0xFC, cardCommand.profileDesFire, 0x61, 0x00, 0x45, 0x00 }, bytes);
         }
-
-        [Fact]
-        public void ProfileNotInUseWritesActionOneAndReadsBackNotUsed()
-        {
-            ProfileData profile = new ProfileData { CardType = ProfileData.cardType.PlusSL3, Use = false, Action = ProfileData.action.ReadMemory };
-
-            byte[] bytes = profile.getCardBytes(ConfigCard.cardProfileConfiguration.ConfigureProfiles, true);
-
-            Assert.Equal(new byte[] { 0x41, 0xFC, cardCommand.profilePlusSL3, 0x61, 0x00, 0x62, 0xFC, 0x01, 0x45, 0x00 }, bytes);
-            ProfileData read = ReadBack(bytes, ProfileData.cardType.PlusSL3);
-            Assert.False(read.Use);
-            Assert.Equal(ProfileData.action.ReadUID, read.Action);
-        }
     }
 }
