@@ -776,6 +776,7 @@ namespace CCCT.Model
         {
             set 
             {
+                _passwordMD5Encrypted = null;
                 if (value != null)
                 {
                     // SHA 512 bit hash of password, to use first half as encryption key and second half as Initialization Vector (IV) for calculating corresponding AES encrypted MD5 hash of password
@@ -2079,6 +2080,7 @@ namespace CCCT.Model
             set
             {
                 _keyOSDP.KeyString = value;
+                _keyOSDPEncrypted = null;
             }
         }
 
@@ -2092,6 +2094,7 @@ namespace CCCT.Model
             set
             {
                 _keyData[0].KeyString = value;
+                _keyUltralightEncrypted = null;
             }
         }
 
@@ -2105,6 +2108,7 @@ namespace CCCT.Model
             set
             {
                 _keyData[1].KeyString = value;
+                _keyClassicEncrypted = null;
             }
         }
         [XmlIgnore] //not to be serialised
@@ -2117,6 +2121,7 @@ namespace CCCT.Model
             set
             {
                 _keyData[2].KeyString = value;
+                _keyPlusSL1Encrypted = null;
             }
         }
 
@@ -2130,6 +2135,7 @@ namespace CCCT.Model
             set
             {
                 _keyData[3].KeyString = value;
+                _cardAuthKeyPlusSL1Encrypted = null;
             }
         }
 
@@ -2143,6 +2149,7 @@ namespace CCCT.Model
             set
             {
                 _keyData[4].KeyString = value;
+                _keyPlusSL2Encrypted = null;
             }
         }
 
@@ -2156,6 +2163,7 @@ namespace CCCT.Model
             set
             {
                 _keyData[5].KeyString = value;
+                _cardAuthKeyPlusSL2Encrypted = null;
             }
         }
 
@@ -2169,6 +2177,7 @@ namespace CCCT.Model
             set
             {
                 _keyData[6].KeyString = value;
+                _keyPlusSL3Encrypted = null;
             }
         }
 
@@ -2182,6 +2191,7 @@ namespace CCCT.Model
             set
             {
                 _keyData[7].KeyString = value;
+                _keyDesFireEncrypted = null;
             }
         }
 

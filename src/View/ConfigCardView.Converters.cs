@@ -32,8 +32,9 @@ namespace CCCT.View
             string parameterString = parameter as string;
             if (parameterString == null)
                 return System.Windows.DependencyProperty.UnsetValue;
-            // The parameter is parsed against the binding's target enum type.
-            return Enum.Parse(targetType, parameterString);
+            // The parameter is parsed against the binding's target enum type. An unchecked button
+            // writes nothing back, so it does not undo the choice of another button in its group.
+            return true.Equals(value) ? Enum.Parse(targetType, parameterString) : Binding.DoNothing;
         }
     }
 }

@@ -1300,6 +1300,7 @@ namespace CCCT.ViewModel
                 OnPropertyChanged("NotClassic");
                 OnPropertyChanged("ConfigureCardProfileClassic");
                 OnPropertyChanged("ConfigureCardProfilePlusSL1");
+                OnPropertyChanged("ClassicPlusSL1");
             }
         }
 
@@ -1323,6 +1324,7 @@ namespace CCCT.ViewModel
                 OnPropertyChanged("NotClassic");
                 OnPropertyChanged("ConfigureCardProfileClassic");
                 OnPropertyChanged("ConfigureCardProfilePlusSL1");
+                OnPropertyChanged("ClassicPlusSL1");
             }
         }
         public bool ClassicPlusSL1

@@ -702,9 +702,8 @@ namespace CCCT.ViewModel
             string ErrorMessage = null;
             var smartCard = new SmartCard();
             // Erases files 1 to 5 in order by writing null with the final flag set, and stops at
-            // the first failure. A failure on files 1 to 3 shows the erase-failed message, while a
-            // failure on file 4 or 5 returns without any message, and the success message appears
-            // only when all five writes succeed.
+            // the first failure with the erase-failed message. The success message appears only
+            // when all five writes succeed.
             if (!smartCard.Write3CTFile(Properties.Settings.Default.ReaderName, 1, 0, null, out ErrorMessage, true))
             {
                 CenteredMessageBox.Show(Properties.Resources.MainWindowViewModel_EraseFailed, Properties.Resources.MainWindowViewModel_DisplayName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -722,10 +721,12 @@ namespace CCCT.ViewModel
             }
             if (!smartCard.Write3CTFile(Properties.Settings.Default.ReaderName, 4, 0, null, out ErrorMessage, true))
             {
+                CenteredMessageBox.Show(Properties.Resources.MainWindowViewModel_EraseFailed, Properties.Resources.MainWindowViewModel_DisplayName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
             }
             if (!smartCard.Write3CTFile(Properties.Settings.Default.ReaderName, 5, 0, null, out ErrorMessage, true))
             {
+                CenteredMessageBox.Show(Properties.Resources.MainWindowViewModel_EraseFailed, Properties.Resources.MainWindowViewModel_DisplayName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
             }
             CenteredMessageBox.Show(Properties.Resources.MainWindowViewModel_CardErased, Properties.Resources.MainWindowViewModel_DisplayName, MessageBoxButton.OK, MessageBoxImage.Asterisk);

@@ -53,6 +53,36 @@ namespace CCCT.Tests
             }
         }
 
+        [Fact]
+        public void OpenedCardSavesItsEditedKeyUnderANewPassword()
+        {
+            ConfigCard card = CardWithClassicKey("A1B2C3D4E5F6");
+            card.Password = "secret";
+            string fileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".3ct");
+
+            try
+            {
+                Assert.True(card.SaveFile(fileName));
+                ConfigCard opened = ConfigCard.LoadConfigCardFromFile(fileName);
+                opened.Password = "secret";
+                opened.DecryptKeys();
+                opened.KeyClassic = "0F0E0D0C0B0A";
+                opened.Password = "changed";
+                Assert.True(opened.SaveFile(fileName));
+
+                ConfigCard reopened = ConfigCard.LoadConfigCardFromFile(fileName);
+                Assert.False(reopened.VerifyEnteredPassword("secret"));
+                Assert.True(reopened.VerifyEnteredPassword("changed"));
+                reopened.Password = "changed";
+                reopened.DecryptKeys();
+                Assert.Equal("0F0E0D0C0B0A", reopened.KeyClassic);
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
         [Theory]
         [InlineData(ConfigCard.configCardType.FactoryReset, ConfigCard.cardProfileConfiguration.KeepConfiguration, ConfigCard.systemType.Auto)]
         [InlineData(ConfigCard.configCardType.AddressOnly, ConfigCard.cardProfileConfiguration.KeepConfiguration, ConfigCard.systemType.Auto)]
@@ -77,6 +107,23 @@ namespace CCCT.Tests
             Assert.Equal(profiles, read.CardProfileConfiguration);
             Assert.Equal(card.UseDesFire, read.UseDesFire);
             Assert.False(read.UseClassic);
+        }
+
+        [Theory]
+        [InlineData(true, 2)]
+        [InlineData(false, 4)]
+        public void IdleLedModeAndColourReadBackFromTheCard(bool idleMode, int colour)
+        {
+            ConfigCard card = ConfigCard.CreateConfigCard();
+            card.IdleModeEnable = idleMode;
+            card.IdleColourValue = colour;
+            byte[] description = null, configuration = null, keys = null, settings = null, encipheredKeys = null;
+            Assert.True(card.CreateConfigCardFiles(ref description, ref configuration, ref keys, ref settings, ref encipheredKeys));
+
+            ConfigCard read = ConfigCard.LoadConfigCardFromCard(ref description, ref configuration, ref keys, ref settings, ref encipheredKeys);
+
+            Assert.Equal(idleMode, read.IdleModeEnable);
+            Assert.Equal(colour, read.IdleColourValue);
         }
 
         [Fact]
