@@ -482,16 +482,16 @@ namespace CCCT.Model
                 if ((this.ConfigCardType != configCardType.AddressOnly) && (this.ConfigCardType != configCardType.SetSystem))
                 {
                     // Key tone, 0x01
-                    fileElements.Add(getVolumeCardBytes(1, this.KeyPressVolume));
+                    fileElements.Add(getVolumeCardBytes(cardCommand.buzz_key, this.KeyPressVolume));
                     // Read tone, 0x00
-                    fileElements.Add(getVolumeCardBytes(0, this.CardReadVolume));
+                    fileElements.Add(getVolumeCardBytes(cardCommand.buzz_card, this.CardReadVolume));
                     // Other, 0x02
-                    fileElements.Add(getVolumeCardBytes(2, this.OtherVolume));
+                    fileElements.Add(getVolumeCardBytes(cardCommand.buzz_other, this.OtherVolume));
                     fileElements.Add(getFrameFollowLEDCardBytes());
 
                     // Timeout
-                    fileElements.Add(getTimeoutCardBytes(4, (uint)this.DisplayTimeout));
-                    fileElements.Add(getTimeoutCardBytes(5, (uint)this.KeyPadTimeout));
+                    fileElements.Add(getTimeoutCardBytes(cardCommand.timeoutDisplay, (uint)this.DisplayTimeout));
+                    fileElements.Add(getTimeoutCardBytes(cardCommand.timeoutKeyPad, (uint)this.KeyPadTimeout));
 
                     // profile - but don't overwrite with empty profile if "keep configuration" and no changes to profiles
                     if (this.CardProfileConfiguration != cardProfileConfiguration.KeepConfiguration)
@@ -2614,9 +2614,9 @@ namespace CCCT.Model
             // 0x49, 0xFC, 0x03, 0x45, 0x00
             byte[] configBytes = new byte[5];
             int i = 0;
-            configBytes[i++] = 0x49;
-            configBytes[i++] = 0xfc;
-            configBytes[i++] = 0x03;
+            configBytes[i++] = cardCommand.fileSystemCmd;
+            configBytes[i++] = cardCommand.size_int8;
+            configBytes[i++] = cardCommand.fileEraseFiles;
             this.ApplyEndCommand(ref configBytes);
             return configBytes;
         }
@@ -2655,119 +2655,119 @@ namespace CCCT.Model
             //hard rule - states must be in order of red->yellow->green
             // if you only need one state, it must be red.
 
-            configBytes[i++] = 0x42; // cmd type - frame follow led
-            configBytes[i++] = 0xfc;
+            configBytes[i++] = cardCommand.frameCmd;
+            configBytes[i++] = cardCommand.size_int8;
             configBytes[i++] = Convert.ToByte(0); // led color select
                 if (( this.FrameFollowGreen || this.FrameFollowRed) || this.FrameFollowYellow )
             {
                 if (this.IdleModeEnable)
                 {
-                    configBytes[i++] = 0x62; // change param
-                    configBytes[i++] = 0xfc; // enable led mode
+                    configBytes[i++] = cardCommand.frameColorOn;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(IdleColourValue); // on
                 }
                 else
                 {
-                    configBytes[i++] = 0x62; // change param
-                    configBytes[i++] = 0xfc; // enable led mode
+                    configBytes[i++] = cardCommand.frameColorOn;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(4); // on
 
                 }
 
                 if (this.IdleModeEnable)
                 {
-                    configBytes[i++] = 0x68; // change param
-                    configBytes[i++] = 0xfc; // time string
+                    configBytes[i++] = cardCommand.frameColorOff;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(this.IdleColourValue);
                 }
                 else
                 {
-                    configBytes[i++] = 0x68; // change param
-                    configBytes[i++] = 0xfc; // time string
+                    configBytes[i++] = cardCommand.frameColorOff;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(4);
                 }
             }
             else if(this.IdleModeEnable)
             {
-                    configBytes[i++] = 0x62; // change param
-                    configBytes[i++] = 0xfc; // enable led mode
+                    configBytes[i++] = cardCommand.frameColorOn;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(IdleColourValue); // on
-                    configBytes[i++] = 0x68; // change param
-                    configBytes[i++] = 0xfc; // time string
+                    configBytes[i++] = cardCommand.frameColorOff;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(this.IdleColourValue);
             }
             else
             {
-                configBytes[i++] = 0x61; // change param
+                configBytes[i++] = cardCommand.clearOption;
                 configBytes[i++] = 0x00; // disable led mode
             }
 
             // red
-            for (byte ledMode = 2; ledMode <= 3; ledMode++)
+            for (byte ledMode = cardCommand.frameRedResponse; ledMode <= cardCommand.frameRedIdle; ledMode++)
             {
-                configBytes[i++] = 0x42; // cmd type - frame follow led
-                configBytes[i++] = 0xfc;
+                configBytes[i++] = cardCommand.frameCmd;
+                configBytes[i++] = cardCommand.size_int8;
                 configBytes[i++] = Convert.ToByte(ledMode); // led color select
                 if (this.FrameFollowRed)
                 {
 
-                    configBytes[i++] = 0x62; // change param
-                    configBytes[i++] = 0xfc; // enable led mode
+                    configBytes[i++] = cardCommand.frameColorOn;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(4); // on
-                    configBytes[i++] = 0x68; // change param
-                    configBytes[i++] = 0xfc; // time string
+                    configBytes[i++] = cardCommand.frameColorOff;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(4);
                 }
                 else
                 {
-                    configBytes[i++] = 0x61; // change param
+                    configBytes[i++] = cardCommand.clearOption;
                     configBytes[i++] = 0x00; // disable led mode
                 }
             }
 
             // yellow
 
-            for (byte ledMode = 4; ledMode <= 5; ledMode++)
+            for (byte ledMode = cardCommand.frameYellowResponse; ledMode <= cardCommand.frameYellowIdle; ledMode++)
             {
-                configBytes[i++] = 0x42; // cmd type - frame follow led
-                configBytes[i++] = 0xfc;
+                configBytes[i++] = cardCommand.frameCmd;
+                configBytes[i++] = cardCommand.size_int8;
                 configBytes[i++] = Convert.ToByte(ledMode); // led color select
                 if (this.FrameFollowYellow)
                 {
-                    configBytes[i++] = 0x62; // change param
-                    configBytes[i++] = 0xfc; // enable led mode
+                    configBytes[i++] = cardCommand.frameColorOn;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(4); // on
-                    configBytes[i++] = 0x68; // change param
-                    configBytes[i++] = 0xfc; // time string
+                    configBytes[i++] = cardCommand.frameColorOff;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(4);
                 }
                 else
                 {
-                    configBytes[i++] = 0x61; // change param
+                    configBytes[i++] = cardCommand.clearOption;
                     configBytes[i++] = 0x00; // disable led mode
                 }
             }
 
             // green
 
-            for (byte ledMode = 6; ledMode <= 7; ledMode++)
+            for (byte ledMode = cardCommand.frameGreenResponse; ledMode <= cardCommand.frameGreenIdle; ledMode++)
             {
-                configBytes[i++] = 0x42; // cmd type - frame follow led
-                configBytes[i++] = 0xfc;
+                configBytes[i++] = cardCommand.frameCmd;
+                configBytes[i++] = cardCommand.size_int8;
                 configBytes[i++] = Convert.ToByte(ledMode); // led color select
                 if (this.FrameFollowGreen)
                 {
 
-                    configBytes[i++] = 0x62; // change param
-                    configBytes[i++] = 0xfc; // enable led mode
+                    configBytes[i++] = cardCommand.frameColorOn;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(4); // on
-                    configBytes[i++] = 0x68; // change param
-                    configBytes[i++] = 0xfc; // time string
+                    configBytes[i++] = cardCommand.frameColorOff;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(4);
                 }
                 else
                 {
-                    configBytes[i++] = 0x61; // change param
+                    configBytes[i++] = cardCommand.clearOption;
                     configBytes[i++] = 0x00; // disable led mode
                 }
             }
@@ -2806,29 +2806,29 @@ namespace CCCT.Model
             }
             byte[] configBytes = new byte[length];
             int i = 0;
-            configBytes[i++] = 0x4e;
+            configBytes[i++] = cardCommand.miscCmd;
             configBytes[i++] = 0x00;
             if ((this.ConfigCardType == configCardType.AddressAndConfig) || (this.ConfigCardType == configCardType.AddressOnly))
             {
-                configBytes[i++] = 0x6c;
-                configBytes[i++] = 0xfc;
+                configBytes[i++] = cardCommand.miscUnitAddress;
+                configBytes[i++] = cardCommand.size_int8;
                 configBytes[i++] = Convert.ToByte(this.UnitAddress);
             }
             if ((this.ConfigCardType == configCardType.AddressAndConfig) || (this.ConfigCardType == configCardType.ConfigOnly))
             {
-                configBytes[i++] = 0x6d;
-                configBytes[i++] = 0xfc;
+                configBytes[i++] = cardCommand.miscCodePage;
+                configBytes[i++] = cardCommand.size_int8;
                 configBytes[i++] = Convert.ToByte(this.CodePage);
-                configBytes[i++] = 0x6e;
-                configBytes[i++] = 0xfc;
+                configBytes[i++] = cardCommand.miscFlashYellowLEDLostComm;
+                configBytes[i++] = cardCommand.size_int8;
                 configBytes[i++] = Convert.ToByte(this.YellowLedOnLostComm);
-                configBytes[i++] = 0x6f;
-                configBytes[i++] = 0xfc;
+                configBytes[i++] = cardCommand.miscKeyPadBacklight;
+                configBytes[i++] = cardCommand.size_int8;
                 configBytes[i++] = Convert.ToByte(this.KeyPadBacklight);
                 if (this.WiegandOptionsEnable == true)
                 {
-                    configBytes[i++] = 0x79;
-                    configBytes[i++] = 0xfc;
+                    configBytes[i++] = cardCommand.miscTamperOutYellowIn;
+                    configBytes[i++] = cardCommand.size_int8;
                     if (this.TamperOutYellowIn > 0)
                     {
                         configBytes[i++] = 0x01;
@@ -2837,8 +2837,8 @@ namespace CCCT.Model
                     {
                         configBytes[i++] = 0x00;
                     }
-                    configBytes[i++] = 0x7A;
-                    configBytes[i++] = 0xfc;
+                    configBytes[i++] = cardCommand.miscWiegand8or4bitmode;
+                    configBytes[i++] = cardCommand.size_int8;
                     if (this.Wiegand8or4bitmode > 0)
                     {
                         configBytes[i++] = 0x01;
@@ -2847,8 +2847,8 @@ namespace CCCT.Model
                     {
                         configBytes[i++] = 0x00;
                     }
-                    configBytes[i++] = 0x7B;
-                    configBytes[i++] = 0xfc;
+                    configBytes[i++] = cardCommand.miscHeartbeatEnable;
+                    configBytes[i++] = cardCommand.size_int8;
                     if (this.HeartbeatEnable)
                     {
                         configBytes[i++] = 0x01;
@@ -2860,15 +2860,15 @@ namespace CCCT.Model
                 }
                 if (this.BlockNFC != null)
                 {
-                    configBytes[i++] = 0x76;
-                    configBytes[i++] = 0xfc;
+                    configBytes[i++] = cardCommand.miscBlockNFC;
+                    configBytes[i++] = cardCommand.size_int8;
                     configBytes[i++] = Convert.ToByte(this.BlockNFC);
                 }
             }
             if (this.ConfigCardType == configCardType.SetSystem)
             {
-                configBytes[i++] = 0x78;
-                configBytes[i++] = 0xfc;
+                configBytes[i++] = cardCommand.miscLedMode;
+                configBytes[i++] = cardCommand.size_int8;
                 configBytes[i++] = this.getLedMode();
             }
             this.ApplyEndCommand(ref configBytes);
@@ -2905,14 +2905,14 @@ namespace CCCT.Model
         {
             byte[] configBytes = new byte[12];
             int i = 0;
-            configBytes[i++] = 0x4d; //'M'
-            configBytes[i++] = 0xfc; // buzzertype
+            configBytes[i++] = cardCommand.buzzCmd;
+            configBytes[i++] = cardCommand.size_int8;
             configBytes[i++] = buzztype;
-            configBytes[i++] = 0x62; //'b'
-            configBytes[i++] = 0xfc; // byte
-            configBytes[i++] = volume == 0 ? (byte)0 : (byte)1;
-            configBytes[i++] = 0x63; //'c'
-            configBytes[i++] = 0xfd; // word
+            configBytes[i++] = cardCommand.buzz_melody;
+            configBytes[i++] = cardCommand.size_int8;
+            configBytes[i++] = volume == 0 ? cardCommand.buzz_melody_silent : cardCommand.buzz_melody_confirm;
+            configBytes[i++] = cardCommand.buzz_volume;
+            configBytes[i++] = cardCommand.size_int16;
             ByteArrayIntConverter.ByteArrayBytesFromInt(ref configBytes, volume, i, 2);
             i += 2;
             this.ApplyEndCommand(ref configBytes);
@@ -2923,11 +2923,11 @@ namespace CCCT.Model
         {
             byte[] configBytes = new byte[11];
             int i = 0;
-            configBytes[i++] = 0x43; //'C'
-            configBytes[i++] = 0xfc; // target
+            configBytes[i++] = cardCommand.timeoutCmd;
+            configBytes[i++] = cardCommand.size_int8;
             configBytes[i++] = target;
-            configBytes[i++] = 0x62; //'b'
-            configBytes[i++] = 0xfe; // long
+            configBytes[i++] = cardCommand.timeoutSetValue;
+            configBytes[i++] = cardCommand.size_int32;
             ByteArrayIntConverter.ByteArrayBytesFromUInt(ref configBytes, value, i, 4);
             i += 4;
             this.ApplyEndCommand(ref configBytes);
@@ -2941,10 +2941,10 @@ namespace CCCT.Model
             length += 2; // end of command (0x45, 0x00)
             byte[] configBytes = new byte[length];
             int i = 0;
-            configBytes[i++] = 0x4b;
-            configBytes[i++] = 0xfc;
+            configBytes[i++] = cardCommand.keyCmd;
+            configBytes[i++] = cardCommand.size_int8;
             configBytes[i++] = keyIndex;
-            configBytes[i++] = 0x61;
+            configBytes[i++] = cardCommand.clearOption;
             configBytes[i++] = 0x00;
             this.ApplyEndCommand(ref configBytes);
             return configBytes;
@@ -2976,15 +2976,15 @@ namespace CCCT.Model
             byte[] configBytes = new byte[length];
 
             int i = 0;
-            configBytes[i++] = 0x4b;
-            configBytes[i++] = 0xfc;
+            configBytes[i++] = cardCommand.keyCmd;
+            configBytes[i++] = cardCommand.size_int8;
             configBytes[i++] = keyData.KeyDataArrayIndex;
-            configBytes[i++] = 0x61;
+            configBytes[i++] = cardCommand.clearOption;
             configBytes[i++] = 0x00;
-            configBytes[i++] = 0x63;
-            configBytes[i++] = 0xfc;
+            configBytes[i++] = cardCommand.keyType;
+            configBytes[i++] = cardCommand.size_int8;
             configBytes[i++] = (byte)(keyData.KeyType);
-            configBytes[i++] = 0x65;
+            configBytes[i++] = cardCommand.keyData;
             configBytes[i++] = keyData.KeyBytesLength;
             Array.Copy(keyData.KeyBytes, 0, configBytes, i, keyData.KeyBytesLength); // cast bytes
             this.ApplyEndCommand(ref configBytes);
@@ -2992,7 +2992,7 @@ namespace CCCT.Model
         }
         private void ApplyEndCommand(ref byte[] command)
         {
-            command[command.Length - 2] = 0x45;
+            command[command.Length - 2] = cardCommand.end;
         }
         #endregion Factory Methods for Config Card Files Creation
 
@@ -3009,36 +3009,36 @@ namespace CCCT.Model
             {
                 switch (fileByte[0])
                 {
-                    case (0x4d):
+                    case cardCommand.buzzCmd:
                         //CONFIGCARD_BUZZERCONFIG: 
                         parseBuzzerCardString(fileByte);
                         _hasConfig = true;
                         break;
-                    case (0x49):
+                    case cardCommand.fileSystemCmd:
                         //CONFIGCARD_PURGEMEMORY: 
                         parseFactoryDefaultCardString(fileByte);
                         _hasFactoryReset = true;
                         break;
-                    case (0x42):
+                    case cardCommand.frameCmd:
                         //CONFIGCARD_FRAMEFOLLOW: 
                         parseFrameFollowLEDCardString(fileByte);
                         _hasConfig = true;
                         break;
-                    case (0x4b):
+                    case cardCommand.keyCmd:
                         //CONFIGCARD_KEY: 
                         parseKeyCardString(fileByte);
                         _hasConfig = true;
                         break;
-                    case (0x4e):
+                    case cardCommand.miscCmd:
                         //CONFIGCARD_MISC: 
                         parseMiscCardString(fileByte);
                         break;
-                    case (0x41):
+                    case cardCommand.profileCmd:
                         //CONFIGCARD_PROFILEREAD: 
                         parseProfileCardString(fileByte);
                         _hasConfig = true;
                         break;
-                    case (0x43):
+                    case cardCommand.timeoutCmd:
                         //CONFIGCARD_TIMEOUT: 
                         parseTimeoutCardString(fileByte);
                         _hasConfig = true;
@@ -3136,7 +3136,7 @@ namespace CCCT.Model
             while (index < file.Length)
             {
                 bool endCommandFound = false;
-                if (file[index] == 0x45) // we've reached a possible end command
+                if (file[index] == cardCommand.end) // we've reached a possible end command
                 {
                     endCommandFound = true;
                 }
@@ -3175,7 +3175,7 @@ namespace CCCT.Model
                 }
                 else // carry on looking for end command
                 {
-                    if (file[index + 1] >= 0xfc)
+                    if (file[index + 1] >= cardCommand.size_int8)
                     {
                         ParseHelper.GetIntParam(file, index, ref chunkLength);
                     }
@@ -3202,7 +3202,7 @@ namespace CCCT.Model
         {
             switch (color)
             {
-                case (0):
+                case cardCommand.frameIdle:
                     if (!value || param == 4)
                     {
                         this.IdleModeEnable = false;
@@ -3214,16 +3214,16 @@ namespace CCCT.Model
                         this.IdleColourValue = param;
                     }
                     break;
-                case (2):
-                case (3):
+                case cardCommand.frameRedResponse:
+                case cardCommand.frameRedIdle:
                     this.FrameFollowRed = value;
                     break;
-                case (4):
-                case (5):
+                case cardCommand.frameYellowResponse:
+                case cardCommand.frameYellowIdle:
                     this.FrameFollowYellow = value;
                     break;
-                case (6):
-                case (7):
+                case cardCommand.frameGreenResponse:
+                case cardCommand.frameGreenIdle:
                     this.FrameFollowGreen = value;
                     break;
             }
@@ -3246,7 +3246,7 @@ namespace CCCT.Model
                 switch (buf[i])
                 {
 
-                    case (0x42): //B
+                    case cardCommand.frameCmd:
                         {
                             // colour
                             // 0 = idle
@@ -3267,15 +3267,15 @@ namespace CCCT.Model
 
                         }
                         break;
-                    case (0x61): //a
+                    case cardCommand.clearOption:
                         {
                             // off
                             SetFrameFollowLedColor(color, false);
                             ParamLength = 2;
                         }
                         break;
-                    case (0x62): //b
-                    case (0x68): //h
+                    case cardCommand.frameColorOn:
+                    case cardCommand.frameColorOff:
                         {
                             // on
                             SetFrameFollowLedColor(color, true, ParseHelper.GetIntParam(buf, i, ref ParamLength));
@@ -3298,42 +3298,42 @@ namespace CCCT.Model
             {
                 switch (buf[i])
                 {
-                    case (0x6c): //l
+                    case cardCommand.miscUnitAddress:
                         // Device address
                         this.UnitAddress = ParseHelper.GetIntParam(buf, i, ref ParamLength);
                         this._hasAddress = true;
                         break;
-                    case (0x6d): //m
+                    case cardCommand.miscCodePage:
                         // Codepage
                         this.CodePage = ParseHelper.GetIntParam(buf, i, ref ParamLength);
                         this._hasConfig = true;
                         break;
-                    case (0x6f): //o
+                    case cardCommand.miscKeyPadBacklight:
                         // Keypad backlight
                         this.KeyPadBacklight = (keyPadBacklight)(byte)ParseHelper.GetIntParam(buf, i, ref ParamLength);
                         break;
-                    case (0x6e): //n
+                    case cardCommand.miscFlashYellowLEDLostComm:
                         // Yellow LED on Lost Comms
                         this.YellowLedOnLostComm = Convert.ToBoolean(ParseHelper.GetIntParam(buf, i, ref ParamLength));
                         break;
-                    case (0x76): //v
+                    case cardCommand.miscBlockNFC:
                         //  NFC Block 
                         this.BlockNFC = Convert.ToBoolean(ParseHelper.GetIntParam(buf, i, ref ParamLength));
                         break;
-                    case (0x79): //y
+                    case cardCommand.miscTamperOutYellowIn:
                         //  Tamper out / yellow in
                         this.TamperOutYellowIn = ParseHelper.GetIntParam(buf, i, ref ParamLength);
                         this.WiegandOptionsEnable = true;
                         break;
-                    case (0x7A): //z
+                    case cardCommand.miscWiegand8or4bitmode:
                         //  Wiegand 8 or 4 bit mode
                         this.Wiegand8or4bitmode = ParseHelper.GetIntParam(buf, i, ref ParamLength);
                         break;
-                    case (0x7B): //{
+                    case cardCommand.miscHeartbeatEnable:
                         //  Heartbeat
                         this.HeartbeatEnable = Convert.ToBoolean(ParseHelper.GetIntParam(buf, i, ref ParamLength));
                         break;
-                    case (0x45): //E
+                    case cardCommand.end:
                         // don't increment
                         i = buf.Length;
                         break;
@@ -3355,16 +3355,16 @@ namespace CCCT.Model
             {
                 switch (buf[i])
                 {
-                    case (0x01)://KEY_TONE: 
-                        for (int k = i + 1; buf[k] != 0x45; k += ParamLength, i += ParamLength) // start after "05FC"
+                    case cardCommand.buzz_key:
+                        for (int k = i + 1; buf[k] != cardCommand.end; k += ParamLength, i += ParamLength) // start after "05FC"
                         {
                             switch (buf[k])
                             {
-                                case (0x63): //c
+                                case cardCommand.buzz_volume:
                                     // success volume
                                     this.KeyPressVolume = ParseHelper.GetIntParam(buf, k, ref ParamLength);
                                     break;
-                                case (0x62): //b
+                                case cardCommand.buzz_melody:
                                     // on/off, we use volume=0 for off / >= 1 for on
                                     ParseHelper.GetIntParam(buf, k, ref ParamLength);
                                     break;
@@ -3373,16 +3373,16 @@ namespace CCCT.Model
                             }
                         }
                         break;
-                    case (0x00)://READ_TONE: 
-                        for (int k = i + 1; buf[k] != 0x45; k += ParamLength, i += ParamLength) // start after "05FC"
+                    case cardCommand.buzz_card:
+                        for (int k = i + 1; buf[k] != cardCommand.end; k += ParamLength, i += ParamLength) // start after "05FC"
                         {
                             switch (buf[k])
                             {
-                                case (0x63): //c
+                                case cardCommand.buzz_volume:
                                     // success volume
                                     this.CardReadVolume = ParseHelper.GetIntParam(buf, k, ref ParamLength);
                                     break;
-                                case (0x62): //b
+                                case cardCommand.buzz_melody:
                                     // on/off, we use volume=0 for off / >= 1 for on
                                     ParseHelper.GetIntParam(buf, k, ref ParamLength);
                                     break;
@@ -3391,16 +3391,16 @@ namespace CCCT.Model
                             }
                         }
                         break;
-                    case (0x02)://OTHER: 
-                        for (int k = i + 1; buf[k] != 0x45; k += ParamLength, i += ParamLength) // start after "05FC"
+                    case cardCommand.buzz_other:
+                        for (int k = i + 1; buf[k] != cardCommand.end; k += ParamLength, i += ParamLength) // start after "05FC"
                         {
                             switch (buf[k])
                             {
-                                case (0x63): //c
+                                case cardCommand.buzz_volume:
                                     // failure volume
                                     this.OtherVolume = ParseHelper.GetIntParam(buf, k, ref ParamLength);
                                     break;
-                                case (0x62): //b
+                                case cardCommand.buzz_melody:
                                     // on/off, we use volume=0 for off / >= 1 for on
                                     ParseHelper.GetIntParam(buf, k, ref ParamLength);
                                     break;
@@ -3409,7 +3409,7 @@ namespace CCCT.Model
                             }
                         }
                         break;
-                    case (0x45): //E
+                    case cardCommand.end:
                         // don't increment
                         i = buf.Length;
                         break;
@@ -3429,8 +3429,8 @@ namespace CCCT.Model
             {
                 switch (buf[i])
                 {
-                    case (0x02):
-                        if (buf[i + 1] == 0x62)
+                    case cardCommand.timeoutCardHoldoff:
+                        if (buf[i + 1] == cardCommand.timeoutSetValue)
                         {
                             this.CardHoldoffTimeout = ParseHelper.GetIntParam(buf, i + 1, ref ParamLength); // skip byte data length
                             ParamLength++;
@@ -3440,9 +3440,9 @@ namespace CCCT.Model
                             ParamLength = 2;
                         }
                         break;
-                    case (0x0a): // int
+                    case cardCommand.timeoutCardRepeat:
                         {
-                            if (buf[i + 1] == 0x62)
+                            if (buf[i + 1] == cardCommand.timeoutSetValue)
                             {
                                 this.CardRepeatTimeout = ParseHelper.GetIntParam(buf, i + 1, ref ParamLength); // skip byte data length
                                 ParamLength++;
@@ -3453,9 +3453,9 @@ namespace CCCT.Model
                             }
                         }
                         break;
-                    case (0x05): // int
+                    case cardCommand.timeoutKeyPad:
                         {
-                            if (buf[i + 1] == 0x62)
+                            if (buf[i + 1] == cardCommand.timeoutSetValue)
                             {
                                 this.KeyPadTimeout = ParseHelper.GetIntParam(buf, i + 1, ref ParamLength); // skip byte data length
                                 ParamLength++;
@@ -3466,10 +3466,10 @@ namespace CCCT.Model
                             }
                         }
                         break;
-                    case (0x04): // ulong - downloaded in msec
+                    case cardCommand.timeoutDisplay: // downloaded in msec
                         {
 
-                            if (buf[i + 1] == 0x62)
+                            if (buf[i + 1] == cardCommand.timeoutSetValue)
                             {
                                 this.DisplayTimeout = ParseHelper.GetUIntParam(buf, i + 1, ref ParamLength); // skip byte data length
                                 if ((this.DisplayTimeout > 60000) && (this.DisplayTimeout != null))
@@ -3486,12 +3486,12 @@ namespace CCCT.Model
                             
                         }
                         break;
-                    case (0x45): //E
+                    case cardCommand.end:
                         // don't increment
                         i = buf.Length;
                         break;
                     default:
-                        if (buf[i + 1] == 0x62)
+                        if (buf[i + 1] == cardCommand.timeoutSetValue)
                         {
                             ParseHelper.GetIntParam(buf, i + 1, ref ParamLength);
                             ParamLength++;
@@ -3521,22 +3521,22 @@ namespace CCCT.Model
             {
                 switch (buf[i])
                 {
-                    case (0x61):
+                    case cardCommand.clearOption:
                         // "off code" - doesn't change the key currently stored on the card, and don't clear it to 0, or we would overwrite it to those when we write it back to the card!!
                         ParamLength = 2;
                         break;
-                    case (0x63): // type (crypto, etc)
+                    case cardCommand.keyType: // crypto, etc
                         newKey.KeyType = (KeyData.keyType)(byte)ParseHelper.GetIntParam(buf, i, ref ParamLength);
                         break;
                     case (0x62):
                         // card length
                         ParamLength = buf[i + 1];
                         break;
-                    case (0x64):
+                    case cardCommand.keyVersion:
                         newKey.version = ParseHelper.GetIntParam(buf, i, ref ParamLength);
                         break;
 
-                    case (0x65): // cast length + cast bytes
+                    case cardCommand.keyData: // cast length + cast bytes
                         int byteLength = buf[i + 1];
                         byte[] temp = new byte[byteLength];
                         Array.Copy(buf, i + 2, temp, 0, byteLength);
@@ -3544,7 +3544,7 @@ namespace CCCT.Model
                         ParamLength = 2 + byteLength; // byte 0x65, length byte, array of bytes
                         keyFound = true;
                         break;
-                    case (0x45): //E
+                    case cardCommand.end:
                         // don't increment
                         i = buf.Length;
                         break;

@@ -26,15 +26,15 @@ namespace CCCT.Model
         {
             switch (cmdIndex)
             {
-                case (byte)cardCommand.profileUltralight: CardType = cardType.Ultralight; break;
+                case cardCommand.profileUltralight: CardType = cardType.Ultralight; break;
                 // Classic and PlusSL1 share one command byte, so CardAuthStoreIndex decides
                 // between them; -1 (no card auth key) means Classic. setFromCardBytes must set
                 // that index before calling this.
-                case (byte)cardCommand.profileClassic: if (CardAuthStoreIndex == -1) CardType = cardType.Classic; else CardType = cardType.PlusSL1; break;
-                case (byte)cardCommand.profileVCA: CardType = cardType.VCA; break;
-                case (byte)cardCommand.profilePlusSL2: CardType = cardType.PlusSL2; break;
-                case (byte)cardCommand.profilePlusSL3: CardType = cardType.PlusSL3; break;
-                case (byte)cardCommand.profileDesFire: CardType = cardType.DesFire; break;
+                case cardCommand.profileClassic: if (CardAuthStoreIndex == -1) CardType = cardType.Classic; else CardType = cardType.PlusSL1; break;
+                case cardCommand.profileVCA: CardType = cardType.VCA; break;
+                case cardCommand.profilePlusSL2: CardType = cardType.PlusSL2; break;
+                case cardCommand.profilePlusSL3: CardType = cardType.PlusSL3; break;
+                case cardCommand.profileDesFire: CardType = cardType.DesFire; break;
             }
         }
 
@@ -44,17 +44,17 @@ namespace CCCT.Model
             {
                 switch (CardType)
                 {
-                    case cardType.Ultralight: return (byte)cardCommand.profileUltralight;
-                    case cardType.Classic: return (byte)cardCommand.profileClassic;
+                    case cardType.Ultralight: return cardCommand.profileUltralight;
+                    case cardType.Classic: return cardCommand.profileClassic;
                     // PlusSL1 maps back to the Classic command byte, so the difference survives
                     // only through CardAuthStoreIndex.
-                    case cardType.PlusSL1: return (byte)cardCommand.profileClassic;
-                    case cardType.PlusSL2: return (byte)cardCommand.profilePlusSL2;
-                    case cardType.PlusSL3: return (byte)cardCommand.profilePlusSL3;
-                    case cardType.DesFire: return (byte)cardCommand.profileDesFire;
-                    case cardType.VCA:     return (byte)cardCommand.profileVCA;
+                    case cardType.PlusSL1: return cardCommand.profileClassic;
+                    case cardType.PlusSL2: return cardCommand.profilePlusSL2;
+                    case cardType.PlusSL3: return cardCommand.profilePlusSL3;
+                    case cardType.DesFire: return cardCommand.profileDesFire;
+                    case cardType.VCA:     return cardCommand.profileVCA;
                 }
-                return (byte)cardCommand.profileUltralight;
+                return cardCommand.profileUltralight;
             }
         }
 
@@ -158,32 +158,32 @@ namespace CCCT.Model
 
             // Each entry starts with a tag byte; setFromCardBytes reads the card type from byte 2
             // of this header.
-            bac.Add(new byte[] { 0x41, 0xFC, cmdIndex });
-            bac.Add(new byte[] { 0x61, 0x00 });
+            bac.Add(new byte[] { cardCommand.profileCmd, cardCommand.size_int8, cmdIndex });
+            bac.Add(new byte[] { cardCommand.clearOption, 0x00 });
 
             if (cardProfileConfiguration != ConfigCard.cardProfileConfiguration.ReadAllUID)
             {
-                bac.Add(new byte[] { 0x62, 0xFC, ActionCardCommand });
+                bac.Add(new byte[] { cardCommand.profileAction, cardCommand.size_int8, ActionCardCommand });
                 if (Use)
                 {
-                    bac.Add(new byte[] { 0x6D, 0xFC, (byte)DataFormat });
+                    bac.Add(new byte[] { cardCommand.profileDataFormat, cardCommand.size_int8, (byte)DataFormat });
                     if (Action == action.ReadMemory)
                     {
                         if (CardType == cardType.DesFire)
                         {
-                            bac.Add(new byte[] { 0x63, 0x03 });
+                            bac.Add(new byte[] { cardCommand.profileApplication, 0x03 });
                             bac.Add(StringToHex.ToByteArrayInverted(Application));
                         }
 
                         // Byte 5 is actually unused, as we are using block rather than sector and block
-                        if (CardType != cardType.DesFire) bac.Add(new byte[] { 0x64, 0xFC, (byte)Block.Value });
-                        if (CardType == cardType.DesFire) bac.Add(new byte[] { 0x65, 0xFC, (byte)FileID.Value });
+                        if (CardType != cardType.DesFire) bac.Add(new byte[] { cardCommand.profileBlock, cardCommand.size_int8, (byte)Block.Value });
+                        if (CardType == cardType.DesFire) bac.Add(new byte[] { cardCommand.profileFileID, cardCommand.size_int8, (byte)FileID.Value });
 
-                        bac.Add(new byte[] { 0x66, 0xFC, (byte)Offset.Value });
-                        bac.Add(new byte[] { 0x67, 0xFC, (byte)Length.Value });
-                        if (CardType == cardType.PlusSL2 || CardType == cardType.PlusSL3 || CardType == cardType.DesFire) bac.Add(new byte[] { 0x68, 0xFC, Mode });                        
+                        bac.Add(new byte[] { cardCommand.profileOffset, cardCommand.size_int8, (byte)Offset.Value });
+                        bac.Add(new byte[] { cardCommand.profileLength, cardCommand.size_int8, (byte)Length.Value });
+                        if (CardType == cardType.PlusSL2 || CardType == cardType.PlusSL3 || CardType == cardType.DesFire) bac.Add(new byte[] { cardCommand.profileMode, cardCommand.size_int8, Mode });                        
 
-                        byte[] b = new byte[] { 0x69, 0xFD, 0, 0 };
+                        byte[] b = new byte[] { cardCommand.profileKeyStoreIndex, cardCommand.size_int16, 0, 0 };
                         Int32 ks = ReadKeyStoreIndex;
                         // The key store index is written in low byte first, for example 0x0102
                         // becomes 02 01.
@@ -198,10 +198,10 @@ namespace CCCT.Model
                         {
                             // Key data is only emitted when asked for, so a card built without it
                             // leaves the reader's key indexes at whatever they were before.
-                            if (CardType != cardType.Ultralight) bac.Add(new byte[] { 0x6A, 0xFD, (byte)KeyCardIndex, 0x00 });
+                            if (CardType != cardType.Ultralight) bac.Add(new byte[] { cardCommand.profileCardKeyIndex, cardCommand.size_int16, (byte)KeyCardIndex, 0x00 });
                             if (CardType == cardType.Classic || CardType == cardType.PlusSL1 || CardType == cardType.PlusSL2)
                             {
-                                b = new byte[] { 0x6B, 0xFD, 0, 0 };
+                                b = new byte[] { cardCommand.profileCardAuthentication, cardCommand.size_int16, 0, 0 };
                                 // A CardAuthStoreIndex of -1 is written as FF FF, which
                                 // setFromCardBytes reads back as -1.
                                 ks = CardAuthStoreIndex;
@@ -213,7 +213,7 @@ namespace CCCT.Model
                             }
                         }
 
-                        if (CardType != ProfileData.cardType.Ultralight) bac.Add(new byte[] { 0x6C, 0xFC, (byte)Diversify });
+                        if (CardType != ProfileData.cardType.Ultralight) bac.Add(new byte[] { cardCommand.profileDiversify, cardCommand.size_int8, (byte)Diversify });
 
                     }
                 }
@@ -231,7 +231,7 @@ namespace CCCT.Model
 
         private void ApplyEndCommand(ref byte[] command)
         {
-            command[command.Length - 2] = 0x45;
+            command[command.Length - 2] = cardCommand.end;
         }
 
         /// <summary>
@@ -250,10 +250,10 @@ namespace CCCT.Model
 
                 switch (buf[i])
                 {
-                    case 0x61: bytesParsed = 2; break;
+                    case cardCommand.clearOption: bytesParsed = 2; break;
 
-                    case 0x62: ActionCardCommand = (byte)ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
-                    case 0x63:
+                    case cardCommand.profileAction: ActionCardCommand = (byte)ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
+                    case cardCommand.profileApplication:
                         byte[] ascii = new byte[3];
                         // The application ID is always 3 bytes after a 2-byte tag, so this entry
                         // takes 5 bytes.
@@ -261,22 +261,22 @@ namespace CCCT.Model
                         Application = StringToHex.ToStringInverted(ascii);
                         bytesParsed = 5; HasClearCommandOnly = false;
                         break;
-                    case 0x64: Block = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
-                    case 0x65: FileID = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
-                    case 0x66: Offset = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
-                    case 0x67: Length = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
-                    case 0x68: Mode = (byte)ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
-                    case 0x69: ReadKeyStoreIndex = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
-                    case 0x6C: Diversify = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
-                    case 0x6A: KeyCardIndex = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
-                    case 0x6B:
+                    case cardCommand.profileBlock: Block = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
+                    case cardCommand.profileFileID: FileID = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
+                    case cardCommand.profileOffset: Offset = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
+                    case cardCommand.profileLength: Length = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
+                    case cardCommand.profileMode: Mode = (byte)ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
+                    case cardCommand.profileKeyStoreIndex: ReadKeyStoreIndex = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
+                    case cardCommand.profileDiversify: Diversify = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
+                    case cardCommand.profileCardKeyIndex: KeyCardIndex = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
+                    case cardCommand.profileCardAuthentication:
                         int ks = ParseHelper.GetIntParam(buf, i, ref bytesParsed);
                         HasClearCommandOnly = false;
                         CardAuthStoreIndex = (ks == 0xFFFF) ? -1 : ks;
                         break;
-                    case 0x6D: DataFormat = (dataFormat)ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
+                    case cardCommand.profileDataFormat: DataFormat = (dataFormat)ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
                     case 0x6E: HasClearCommandOnly = false; ParseHelper.GetIntParam(buf, i, ref bytesParsed); break;  // Checksum
-                    case 0x45: i = buf.Length; break;
+                    case cardCommand.end: i = buf.Length; break;
                     default:
                     ParseHelper.GetIntParam(buf, i, ref bytesParsed); break;
                 }

@@ -44,7 +44,7 @@ namespace CCCT.Model
 		public const byte buzz_melody_confirm = 1;
 	
         public const byte miscCmd              = (byte)'N';
-        public const byte miscUnitAdress       = (byte)'l';
+        public const byte miscUnitAddress      = (byte)'l';
         public const byte miscCodePage         = (byte)'m';
         public const byte miscPanelActiveLo    = (byte)'c';
         public const byte miscPanelActiveHi    = (byte)'d';
