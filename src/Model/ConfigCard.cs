@@ -26,7 +26,6 @@ namespace CCCT.Model
 
         private bool _hasFactoryReset;
 
-        private bool _hasSetSystem;
         private bool _secureOSDP;
         private bool _deactivateSecureOSDP;
 
@@ -56,20 +55,20 @@ namespace CCCT.Model
         }
 
 
-        public static ConfigCard LoadConfigCardFromFile(string _fname)
+        public static ConfigCard LoadConfigCardFromFile(string fileName)
         {
-            ConfigCard _card = new ConfigCard();
-            if (ReadFile(_fname, ref _card))
+            ConfigCard card = new ConfigCard();
+            if (ReadFile(fileName, ref card))
             {
-                if (_card.DisplayTimeout > 60000 && _card.DisplayTimeout.HasValue)
+                if (card.DisplayTimeout > 60000 && card.DisplayTimeout.HasValue)
                 {
                     App.AllowMaximumDisplayTimeout = true;
                 }
 
-                _card.FileName = _fname;
-                _card.IsDirty = false;
+                card.FileName = fileName;
+                card.IsDirty = false;
                 
-                return _card;
+                return card;
             }
             else
             {
@@ -79,10 +78,10 @@ namespace CCCT.Model
 
         public static ConfigCard LoadConfigCardFromCard(ref byte[] descriptionFile, ref byte[] configurationFile, ref byte[] keyFile, ref byte[] settingsFile, ref byte[] encipheredKeyFile)
         {
-            ConfigCard _card = new ConfigCard();
-            if (_card.LoadConfigCardFiles(ref descriptionFile, ref configurationFile, ref keyFile, ref settingsFile, ref encipheredKeyFile))
+            ConfigCard card = new ConfigCard();
+            if (card.LoadConfigCardFiles(ref descriptionFile, ref configurationFile, ref keyFile, ref settingsFile, ref encipheredKeyFile))
             {
-                return _card;
+                return card;
             }
             else
             {
@@ -102,11 +101,11 @@ namespace CCCT.Model
         /// special constructor to use when creating a new configuration card from scratch
         /// specify configuration card type - useful for e.g. creating a factory default card etc.
         /// </summary>
-        /// <param name="_configCardType"></param>
-        protected ConfigCard(configCardType _configCardType)
+        /// <param name="cardType"></param>
+        protected ConfigCard(configCardType cardType)
         {
             SetDefaults();
-            this.ConfigCardType = _configCardType;
+            this.ConfigCardType = cardType;
         }
 
 
@@ -1224,7 +1223,7 @@ namespace CCCT.Model
         }
         #endregion
 
-        #region LED mode
+        #region Card type
         /// <summary>
         /// Type of configuration card
         /// </summary>
@@ -1238,7 +1237,7 @@ namespace CCCT.Model
             get;
             set;
         }
-        #endregion LED mode
+        #endregion Card type
 
         #region OSDP
         public bool SecureOSDP

@@ -150,10 +150,6 @@ namespace CCCT.Model
         /// </summary>
         public byte[] getCardBytes(ConfigCard.cardProfileConfiguration cardProfileConfiguration, bool includeKeyData)
         {
-            System.Int32 buflen = 5;
-
-            buflen += 2;
-
             ByteArrayCollection bac = new ByteArrayCollection();
 
             // Each entry starts with a tag byte; setFromCardBytes reads the card type from byte 2
@@ -254,11 +250,11 @@ namespace CCCT.Model
 
                     case cardCommand.profileAction: ActionCardCommand = (byte)ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;
                     case cardCommand.profileApplication:
-                        byte[] ascii = new byte[3];
+                        byte[] applicationId = new byte[3];
                         // The application ID is always 3 bytes after a 2-byte tag, so this entry
                         // takes 5 bytes.
-                        Array.Copy(buf, i + 2, ascii, 0, 3);
-                        Application = StringToHex.ToStringInverted(ascii);
+                        Array.Copy(buf, i + 2, applicationId, 0, 3);
+                        Application = StringToHex.ToStringInverted(applicationId);
                         bytesParsed = 5; HasClearCommandOnly = false;
                         break;
                     case cardCommand.profileBlock: Block = ParseHelper.GetIntParam(buf, i, ref bytesParsed); HasClearCommandOnly = false; break;

@@ -142,7 +142,7 @@ namespace CCCT.ViewModel
 
             #region Create Crypto Key List
 
-            // Key indexes run 0 to 13. This matches DesfireMaxKeyIndes below.
+            // Key indexes run 0 to 13. This matches DesfireMaxKeyIndex below.
             CryptoKeyList = new List<ComboCryptoKeyItem>
             {
                 new ComboCryptoKeyItem() { CryptoKeyIndex = 0, CryptoKeyString = "0" }
@@ -396,7 +396,7 @@ namespace CCCT.ViewModel
             return _configCard.VerifyEnteredPassword(password);
         }
        #endregion
-        #region Public renamed Functions
+        #region Validation
 
         /// <summary>
         /// Runs full model validation. On failure it raises PropertyChanged for the failing field,
@@ -2568,7 +2568,7 @@ namespace CCCT.ViewModel
         /// <summary>
         /// Matches the highest index in CryptoKeyList.
         /// </summary>
-        public int DesfireMaxKeyIndes
+        public int DesfireMaxKeyIndex
         {
             get
             {

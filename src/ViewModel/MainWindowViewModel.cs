@@ -20,8 +20,8 @@ namespace CCCT.ViewModel
     public class MainWindowViewModel : ViewModelBase, IMainWindowViewModel
     {
         private int _selectedIndex;
-        private RelayCommand _newCardCommand;
-        private RelayCommand _openCardCommand;
+        private RelayCommand _createCardCommand;
+        private RelayCommand _openFileCommand;
         private RelayCommand _saveFileCommand;
         private RelayCommand _saveFileAsCommand;
         private RelayCommand _saveAllFilesCommand;
@@ -47,15 +47,15 @@ namespace CCCT.ViewModel
 	    /// <summary>
 	    /// Commands are created lazily and cached, so each binding gets the same instance.
 	    /// </summary>
-	    public System.Windows.Input.ICommand CreateCardCommand
+	    public ICommand CreateCardCommand
         {
             get
             {
-                if (_newCardCommand == null)
+                if (_createCardCommand == null)
                 {
-                    _newCardCommand = new RelayCommand(param => CreateNewConfigCard());
+                    _createCardCommand = new RelayCommand(param => CreateNewConfigCard());
                 }
-                return _newCardCommand;
+                return _createCardCommand;
             }
         }
 
@@ -109,11 +109,11 @@ namespace CCCT.ViewModel
         {
             get
             {
-                if (_openCardCommand == null)
+                if (_openFileCommand == null)
                 {
-                    _openCardCommand = new RelayCommand(param => OpenConfigCard());
+                    _openFileCommand = new RelayCommand(param => OpenConfigCard());
                 }
-                return _openCardCommand;
+                return _openFileCommand;
             }
         }
 
@@ -213,7 +213,7 @@ namespace CCCT.ViewModel
                 if (this._configCardViewModels == null)
                 {
                     this._configCardViewModels = new ObservableCollection<ConfigCardViewModel>();
-                    this._configCardViewModels.CollectionChanged += this.OnconfigCardViewModelsChanged;
+                    this._configCardViewModels.CollectionChanged += this.OnConfigCardViewModelsChanged;
                 }
 
                 return this._configCardViewModels;
@@ -224,18 +224,18 @@ namespace CCCT.ViewModel
         /// Subscribes RequestClose for every added card and unsubscribes it for every removed one,
         /// so each card open in the collection has exactly one handler.
         /// </summary>
-        private void OnconfigCardViewModelsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void OnConfigCardViewModelsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.NewItems != null && e.NewItems.Count != 0)
             {
                 foreach (ConfigCardViewModel workspace in e.NewItems)
-                    workspace.RequestClose += this.OnconfigCardViewModelRequestClose;
+                    workspace.RequestClose += this.OnConfigCardViewModelRequestClose;
             }
 
             if (e.OldItems != null && e.OldItems.Count != 0)
             {
                 foreach (ConfigCardViewModel workspace in e.OldItems)
-                    workspace.RequestClose -= this.OnconfigCardViewModelRequestClose;
+                    workspace.RequestClose -= this.OnConfigCardViewModelRequestClose;
             }
 
         }
@@ -243,7 +243,7 @@ namespace CCCT.ViewModel
         /// Disposes the card, removes it from the collection (which unsubscribes RequestClose) and
         /// then removes its tab from the view.
         /// </summary>
-        private void OnconfigCardViewModelRequestClose(object sender, EventArgs e)
+        private void OnConfigCardViewModelRequestClose(object sender, EventArgs e)
         {
             ConfigCardViewModel configCardViewModel = sender as ConfigCardViewModel;
 
