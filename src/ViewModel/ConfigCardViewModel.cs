@@ -27,7 +27,7 @@ namespace CCCT.ViewModel
         /// Zero unless this instance was built for a new card that was not read from a card. Only
         /// then is a number assigned.
         /// </summary>
-        private int newCardNumberIndex;
+        private int _newCardNumberIndex;
 
         /// <summary>
         /// Counts read cards separately from new cards, so "read" and "new" tabs number themselves
@@ -37,7 +37,7 @@ namespace CCCT.ViewModel
         /// <summary>
         /// Zero unless this instance was built for a card read from a reader.
         /// </summary>
-        private int readCardNumberIndex;
+        private int _readCardNumberIndex;
 
         /// <summary>
         /// All state lives in this model. The properties below only relay values to it, mark it
@@ -91,12 +91,12 @@ namespace CCCT.ViewModel
                 {
                     // The number is taken before the counter is incremented, so the first read
                     // card gets 1 and the next gets 2.
-                    readCardNumberIndex = _nextReadCardNumberIndex;
+                    _readCardNumberIndex = _nextReadCardNumberIndex;
                     _nextReadCardNumberIndex++;
                 }
                 else
                 {
-                    newCardNumberIndex = _nextNewCardNumberIndex;
+                    _newCardNumberIndex = _nextNewCardNumberIndex;
                     _nextNewCardNumberIndex++;
                 }
             }
@@ -454,9 +454,9 @@ namespace CCCT.ViewModel
             {
                 if (_configCard.IsReadCard)
                 {
-                    if (readCardNumberIndex != 1)
+                    if (_readCardNumberIndex != 1)
                     {
-                        displayName += string.Format("{0} ({1})", Resources.ConfigCardViewModel_DisplayNameReadCard, readCardNumberIndex);
+                        displayName += string.Format("{0} ({1})", Resources.ConfigCardViewModel_DisplayNameReadCard, _readCardNumberIndex);
                     }
                     else
                     {
@@ -465,9 +465,9 @@ namespace CCCT.ViewModel
                 }
                 else
                 {
-                    if (newCardNumberIndex != 1)
+                    if (_newCardNumberIndex != 1)
                     {
-                        displayName += string.Format("{0} ({1})", Resources.ConfigCardViewModel_DisplayNameNewCard, newCardNumberIndex);
+                        displayName += string.Format("{0} ({1})", Resources.ConfigCardViewModel_DisplayNameNewCard, _newCardNumberIndex);
                     }
                     else
                     {
